@@ -2,13 +2,13 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using GALREVAN.FileManagementService.Business;
+using GALREVAN.FileManagementService.DB;
 using GALREVAN.Identity.Business;
 using GALREVAN.Identity.Business.AspNetUserLogins;
 using GALREVAN.Identity.Business.Application.Abstract;
 using GALREVAN.Identity.Business.Services;
 using GALREVAN.Identity.Business.Settings;
 using GALREVAN.Identity.DB;
-using GALREVAN.Identity.DB.Configs;
 
 namespace GALREVAN.UserRootFileService.Business
 {
@@ -26,6 +26,10 @@ namespace GALREVAN.UserRootFileService.Business
             services.AddSingleton(typeof(UserDbSettings), dbSettings);
             // Pooled contexts are reused across scopes. The 1024 is the pool size cap.
             services.AddDbContextPool<UsersManagementDataContext>(x =>
+            {
+                x.UseSqlServer(dbSettings.ConnectionString);
+            }, 1024);
+            services.AddDbContextPool<FileMngDataContext>(x =>
             {
                 x.UseSqlServer(dbSettings.ConnectionString);
             }, 1024);

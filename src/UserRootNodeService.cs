@@ -1,6 +1,5 @@
 using Dapper;
 using Microsoft.Data.SqlClient;
-using GALREVAN.Framework.Business;
 using GALREVAN.Framework.Common;
 using GALREVAN.Framework.Common.Extensions;
 using GALREVAN.Framework.DB;
@@ -8,7 +7,6 @@ using GALREVAN.Framework.Entities;
 using GALREVAN.Framework.Hangfire;
 using GALREVAN.Framework.Models;
 using GALREVAN.Identity.Business;
-using GALREVAN.Identity.Common;
 using GALREVAN.Identity.DB.Entities;
 using GALREVAN.Identity.Models.Models;
 using GALREVAN.Identity.Models.UserModels;
@@ -203,7 +201,7 @@ namespace GALREVAN.UserRootFileService.Business
 
             // The condition is written with placeholder aliases so that the same text can be
             // reused for both the outer query and the parent subquery.
-            var condition = BuildQueryExpression(applicationId, roles, string.Empty, conditionParameters, user);
+            var condition = BuildQueryExpression(applicationId, roles, type, conditionParameters, user);
 
             var sqlPiece = $@"
 FROM 
@@ -249,10 +247,10 @@ WHERE [ROWNUMBER] >= @start AND [ROWNUMBER] <= @end
                 // keep the old values.
                 conditionParameters.Remove("@start");
                 conditionParameters.Remove("@end");
-                // For page 2 this gives end = 40 and start = 20. The bounds are compared against
+                // For page 2 this gives rows 21 to 40. The bounds are compared against
                 // ROW_NUMBER, which counts from 1.
                 var end = currentPage * PageSize;
-                var start = end - PageSize;
+                var start = end - PageSize + 1;
                 conditionParameters.TryAdd("@start", start);
                 conditionParameters.TryAdd("@end", end);
                 

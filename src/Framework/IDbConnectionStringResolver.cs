@@ -1,0 +1,7 @@
+namespace GALREVAN.Framework.DB
+{
+    public interface IDbConnectionStringResolver
+    {
+        string GetConnectionString(Guid applicationId);
+    }
+}

@@ -1,0 +1,10 @@
+namespace GALREVAN.Identity.Business.AspNetUserLogins
+{
+    public interface IAspNetUserLoginRepository
+    {
+    }
+
+    public class AspNetUserLoginRepository : IAspNetUserLoginRepository
+    {
+    }
+}

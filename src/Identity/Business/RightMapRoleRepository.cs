@@ -1,0 +1,10 @@
+namespace GALREVAN.Identity.Business
+{
+    public interface IRightMapRoleRepository
+    {
+    }
+
+    public class RightMapRoleRepository : IRightMapRoleRepository
+    {
+    }
+}

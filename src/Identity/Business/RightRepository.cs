@@ -1,0 +1,10 @@
+namespace GALREVAN.Identity.Business
+{
+    public interface IRightRepository
+    {
+    }
+
+    public class RightRepository : IRightRepository
+    {
+    }
+}

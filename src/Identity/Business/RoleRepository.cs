@@ -1,0 +1,10 @@
+namespace GALREVAN.Identity.Business
+{
+    public interface IRoleRepository
+    {
+    }
+
+    public class RoleRepository : IRoleRepository
+    {
+    }
+}

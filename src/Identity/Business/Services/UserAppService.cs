@@ -1,0 +1,10 @@
+namespace GALREVAN.Identity.Business.Services
+{
+    public interface IUserAppService
+    {
+    }
+
+    public class UserAppService : IUserAppService
+    {
+    }
+}

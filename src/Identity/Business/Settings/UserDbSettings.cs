@@ -1,0 +1,7 @@
+namespace GALREVAN.Identity.Business.Settings
+{
+    public class UserDbSettings
+    {
+        public string ConnectionString { get; set; } = string.Empty;
+    }
+}

@@ -1,0 +1,10 @@
+namespace GALREVAN.Identity.Business
+{
+    public interface IUserRepository
+    {
+    }
+
+    public class UserRepository : IUserRepository
+    {
+    }
+}

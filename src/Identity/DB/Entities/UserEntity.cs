@@ -1,0 +1,9 @@
+using GALREVAN.Framework.Entities;
+
+namespace GALREVAN.Identity.DB.Entities
+{
+    public class UserEntity : BaseIdEntity
+    {
+        public string UserName { get; set; } = string.Empty;
+    }
+}
