@@ -91,9 +91,9 @@ namespace GALREVAN.UserRootFileService.Business
             var connection = GetConnection(applicationId);
             // Each user id is resolved to a full user so that the user name is available, because
             // ACL matching needs both id and code.
-            var objectIds = await _userMapRoleService.GetUsersByRolesAsync(applicationId, roles);
+            var userIds = await _userMapRoleService.GetUsersByRolesAsync(applicationId, roles);
             var requestUsers = new List<RequestUser>();
-            foreach (var userId in objectIds)
+            foreach (var userId in userIds)
             {
                 var user = await _userService.FindAsync(applicationId, userId);
                 requestUsers.Add(RequestUserUtils.CreateRequestUser(user.ApplicationId, user.Id, user.UserName));
