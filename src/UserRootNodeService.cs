@@ -280,23 +280,23 @@ WHERE [ROWNUMBER] >= @start AND [ROWNUMBER] <= @end
             var condition = "AliasNode.[ApplicationId] = @applicationId AND AliasNode.[NodeType] <> 'file-map' AND " +
                             "AliasNode.[IsDeleted] = 0 ";
 
-            var info = string.Empty;
+            var accessCondition = string.Empty;
             // When a type is given, nodes the user owns also count, even without an ACL entry.
             if (!string.IsNullOrEmpty(type))
             {
-                info = "(AliasNode.[OwnerId] = @userId) OR ";
+                accessCondition = "(AliasNode.[OwnerId] = @userId) OR ";
             }
             // An ACL entry matches only when both its object id and its object code belong to the
             // user.
-            info += "(AliasAcl.[ObjectId] = @userId  AND AliasAcl.[ObjectCode] = @aclObjectCode)";
+            accessCondition += "(AliasAcl.[ObjectId] = @userId  AND AliasAcl.[ObjectCode] = @aclObjectCode)";
 
 
             // Each role gets its own indexed parameter pair. Add throws on a duplicate key, which
             // is why the dictionary must start without role keys.
             for (var i = 0; i < roles.Count(); i++)
             {
-                info += $"OR (AliasAcl.[ObjectId] = @roleId{i} AND " +
-                        $"AliasAcl.[ObjectCode] = @roleCode{i})";
+                accessCondition += $"OR (AliasAcl.[ObjectId] = @roleId{i} AND " +
+                                   $"AliasAcl.[ObjectCode] = @roleCode{i})";
                 conditionParameters.Add($"@roleCode{i}", roles.ElementAt(i).Code);
                 conditionParameters.Add($"@roleId{i}", roles.ElementAt(i).Id.ToString());
             }
@@ -309,7 +309,7 @@ WHERE [ROWNUMBER] >= @start AND [ROWNUMBER] <= @end
 
             // The access alternatives are wrapped in parentheses so that the ORs do not escape the
             // ANDed filters above.
-            condition = condition + $" AND ({info})";
+            condition = condition + $" AND ({accessCondition})";
 
             return condition;
         }
