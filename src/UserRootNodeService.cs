@@ -273,7 +273,7 @@ WHERE [ROWNUMBER] >= @start AND [ROWNUMBER] <= @end
         private string BuildQueryExpression(Guid applicationId, IEnumerable<RoleModel> roles, string type, Dictionary<string, object> conditionParameters, RequestUser user)
         {
             conditionParameters.TryAdd("@applicationId", applicationId);
-            conditionParameters.TryAdd("@userId", user.UserId.ToString()!);
+            conditionParameters.TryAdd("@userId", user.UserId.ToString());
             conditionParameters.TryAdd("@aclObjectCode", user.UserName);
             
             // Nodes of type 'file-map' and deleted nodes are never considered.
