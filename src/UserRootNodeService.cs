@@ -1,5 +1,4 @@
 using Dapper;
-using Microsoft.Data.SqlClient;
 using GALREVAN.Framework.Common;
 using GALREVAN.Framework.Common.Extensions;
 using GALREVAN.Framework.DB;
@@ -7,12 +6,9 @@ using GALREVAN.Framework.Entities;
 using GALREVAN.Framework.Hangfire;
 using GALREVAN.Framework.Models;
 using GALREVAN.Identity.Business;
-using GALREVAN.Identity.DB.Entities;
 using GALREVAN.Identity.Models.Models;
 using GALREVAN.Identity.Models.UserModels;
 using System.Data;
-using System.Data.Common;
-using System.Linq.Expressions;
 using GALREVAN.FileManagementService.Business;
 using GALREVAN.FileManagementService.DB;
 using GALREVAN.FileManagementService.Entities;
