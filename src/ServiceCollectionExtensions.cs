@@ -9,6 +9,7 @@ using GALREVAN.Identity.Business.Application.Abstract;
 using GALREVAN.Identity.Business.Services;
 using GALREVAN.Identity.Business.Settings;
 using GALREVAN.Identity.DB;
+using GALREVAN.Identity._2FA;
 
 namespace GALREVAN.UserRootFileService.Business
 {
@@ -42,7 +43,7 @@ namespace GALREVAN.UserRootFileService.Business
             services.AddScoped<IUserMapRoleService, UserMapRoleService>();           
             services.AddScoped<IRightMapRoleRepository, RightMapRoleRepository>();
             services.AddScoped<IUserAppService, UserAppService>();
-            services.AddScoped<GALREVAN.Identity._2FA.ITwoFactorAuthenticationResolver, GALREVAN.Identity._2FA.TwoFactorAuthenticationResolver>();
+            services.AddScoped<ITwoFactorAuthenticationResolver, TwoFactorAuthenticationResolver>();
             services.AddScoped<IUserService, UserService>();
             services.AddScoped<IRoleRepository, RoleRepository>();
             services.AddScoped<IRoleService, RoleService>();
